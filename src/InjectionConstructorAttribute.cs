@@ -1,10 +1,6 @@
 namespace Dalrelix.NuIoc
 {
-	/// <summary>
-	/// The usage allows only parameters, not constructors, so the summary below does not match
-	/// where this attribute can actually be placed.
-	/// </summary>
-	[System.AttributeUsage(System.AttributeTargets.Parameter, AllowMultiple = false, Inherited = false)]
+	[System.AttributeUsage(System.AttributeTargets.Constructor, AllowMultiple = false, Inherited = false)]
 	public sealed class InjectionConstructorAttribute : System.Attribute
 	{
     ///<summary>

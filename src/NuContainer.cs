@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System.Reflection;
 
 namespace Dalrelix.NuIoc
@@ -187,19 +187,19 @@ namespace Dalrelix.NuIoc
         // le Method
         public void Register(Type type, string key) // NOTE: Dynamic and lazy mappings only.
         {
-            // Keyed registrations without a lifetime use Persistent, not
-            // Configuration.DefaultObjectLifetime.
-            Register(type, key, ObjectLifetime.Persistent);
+            // Keyed registrations without a lifetime use Configuration.DefaultObjectLifetime, as
+            // the unkeyed ones do.
+            Register(type, key, Configuration.DefaultObjectLifetime);
         }
         // le Method
         public void Register(Type abstractType, Type concreteType, string key)
         {
-            Register(abstractType, concreteType, key, ObjectLifetime.Persistent);
+            Register(abstractType, concreteType, key, Configuration.DefaultObjectLifetime);
         }
         // le Method
         public void Register(Type type, Func<object> factory, string key) // NOTE: Initializer mappings only.
         {
-            Register(type, factory, key, ObjectLifetime.Persistent);
+            Register(type, factory, key, Configuration.DefaultObjectLifetime);
         }
         // le Method
         public void Register(Type type, string key, ObjectLifetime objectLifetime)
@@ -639,9 +639,9 @@ namespace Dalrelix.NuIoc
                 if (string.IsNullOrEmpty(key)) throw new ArgumentNullException("key");
 
                 object instance = null;
-                // The lookup is by key only, whatever scope created the instance. A child scope
-                // gets the instance a parent already stored under the same key.
-                var instanceCandidate = Instances.FirstOrDefault(i => i.Key == key);
+                // The lookup is by key; a Scoped entry reuses only an instance stored by the
+                // container that asks, while other lifetimes share it across scopes.
+                var instanceCandidate = Instances.FirstOrDefault(i => i.Key == key && IsVisibleTo(i, container));
                 if (instanceCandidate != null)
                 {
                     instance = instanceCandidate.Instance;
@@ -668,7 +668,7 @@ namespace Dalrelix.NuIoc
                 object instance = null;
                 // The empty string is the key for unkeyed instances, so named and default
                 // instances of one entry do not collide.
-                var instanceCandidate = Instances.FirstOrDefault(i => i.Key == string.Empty); // NOTE: An empty string is the default key... lame yes... na, that's fine :)
+                var instanceCandidate = Instances.FirstOrDefault(i => i.Key == string.Empty && IsVisibleTo(i, container)); // NOTE: An empty string is the default key... lame yes... na, that's fine :)
                 if (instanceCandidate != null)
                 {
                     instance = instanceCandidate.Instance;
@@ -679,6 +679,12 @@ namespace Dalrelix.NuIoc
                     Instances.Add(new NuInstanceEntry(string.Empty, instance, container)); // NOTE: An empty string is the default key... lame yes... na, that's fine :)
                 }
                 return instance;
+            }
+
+            // le Method
+            private bool IsVisibleTo(NuInstanceEntry instance, NuContainer container)
+            {
+                return ObjectLifetime != ObjectLifetime.Scoped || instance.Scope == container;
             }
 
             // le Method
@@ -835,11 +841,10 @@ namespace Dalrelix.NuIoc
                 {
                     constructor = constructors.First();
                 }
-                // The fallback takes the first public constructor, which need not be the
-                // parameterless one.
+                // The fallback takes the parameterless constructor, if there is one.
                 if (constructor == null && container.Configuration.FallbackToDefaultConstructor) // NOTE: The constructor is null because we have multiple constructors but none with the valid attribute.
                 {
-                    constructor = constructors.First();
+                    constructor = constructors.FirstOrDefault(constructor_ => constructor_.GetParameters().Length == 0);
                 }
                 // This also covers a type with no public constructor when the fallback is off.
                 if (constructor == null) {
