@@ -1,5 +1,4 @@
 using System;
-using Dalrelix.NuIoc;
 
 namespace Dalrelix.NuIoc.Tests
 {
