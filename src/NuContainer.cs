@@ -394,8 +394,9 @@ namespace Dalrelix.NuIoc
                 {
                     if (Configuration.AutoRegisterConcreteTypes)
                     {
-                        // Auto registration uses the configured default lifetime and no key.
-                        Register(type, Configuration.DefaultObjectLifetime);
+                        // Auto registration uses the configured default lifetime and no key. It is
+                        // skipped when the type is already registered under another key.
+                        if (!Contains(type)) Register(type, Configuration.DefaultObjectLifetime);
                         // The search runs again without the key, so the first entry of the type is
                         // returned, which can be one registered earlier under another key.
                         typeEntry = FindEntry(type);
@@ -431,10 +432,10 @@ namespace Dalrelix.NuIoc
             // First throws InvalidOperationException when the type has no entry at all.
             // GetAllInstances therefore throws for an unregistered type instead of returning an
             // empty sequence.
-            var x = Entries.First(entry => entry.ExposedType == exposedType);
-            // Instances from every scope share the entry's list, so filtering by scope keeps
-            // sibling scopes' instances out.
-            var ys = x.Instances.Where(instance => instance.Scope == this);
+            Entries.First(entry => entry.ExposedType == exposedType);
+            // Every entry of the type counts, keyed or not. Instances from every scope share each
+            // entry's list, so filtering by scope keeps sibling scopes' instances out.
+            var ys = Entries.Where(entry => entry.ExposedType == exposedType).SelectMany(entry => entry.Instances).Where(instance => instance.Scope == this);
             foreach (var instance in ys)
             {
                 yield return instance;
@@ -736,9 +737,9 @@ namespace Dalrelix.NuIoc
                 var arguments = CreateArguments(container, constructor);
                 try
                 {
-                    // The arguments fit the constructor that was picked, and CreateInstance
-                    // chooses a constructor by those argument types.
-                    return Activator.CreateInstance(ActualType, arguments.ToArray());
+                    // The constructor that was picked is called directly, so a null argument
+                    // cannot make another constructor match.
+                    return constructor.Invoke(arguments.ToArray());
                 }
                 catch (Exception ex)
                 {

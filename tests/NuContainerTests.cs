@@ -109,6 +109,11 @@ namespace Dalrelix.NuIoc.Tests
             Assert.Equal(new object[] { log }, container.GetInstances());
             Assert.Equal(new object[] { log }, container.GetInstances(typeof(ILog)));
             Assert.Empty(container.GetInstances<Counter>());
+
+            // Instances of every keyed entry of the type are listed too.
+            container.Register<ILog, ConsoleLog>("c");
+            var keyed = container.Resolve<ILog>("c");
+            Assert.Equal(new object[] { log, keyed }, container.GetInstances(typeof(ILog)));
         }
 
         [Fact]
@@ -205,8 +210,9 @@ namespace Dalrelix.NuIoc.Tests
             var log = locator.GetInstance<ILog>();
 
             Assert.IsType<FileLog>(log);
-            Assert.IsType<ConsoleLog>(locator.GetInstance(typeof(ILog), "c"));
-            Assert.Equal(new[] { log }, locator.GetAllInstances<ILog>());
+            var keyed = locator.GetInstance(typeof(ILog), "c");
+            Assert.IsType<ConsoleLog>(keyed);
+            Assert.Equal(new[] { log, keyed }, locator.GetAllInstances<ILog>());
             Assert.Same(log, ((IServiceProvider)container).GetService(typeof(ILog)));
         }
 
