@@ -140,9 +140,9 @@ namespace Dalrelix.NuIoc
             Register(type, Configuration.DefaultObjectLifetime);
         }
         // le Method
-        public void Register(Type abstractType, Type concreteTyp)
+        public void Register(Type abstractType, Type concreteType)
         {
-            Register(abstractType, concreteTyp, Configuration.DefaultObjectLifetime);
+            Register(abstractType, concreteType, Configuration.DefaultObjectLifetime);
         }
         // le Method
         public void Register(Type type, Func<object> factory)
@@ -163,7 +163,7 @@ namespace Dalrelix.NuIoc
             Register(typeEntry);
         }
         // le Method
-        public void Register(Type abstractType, Type concreteTyp, ObjectLifetime objectLifetime) // NOTE: Active and eager mappings only.
+        public void Register(Type abstractType, Type concreteType, ObjectLifetime objectLifetime) // NOTE: Active and eager mappings only.
         {
             // The check is on the exposed type only, so one abstract type can map to just one
             // unkeyed concrete type.
@@ -171,7 +171,7 @@ namespace Dalrelix.NuIoc
             {
                 throw new InvalidOperationException("The type has already been registered.");
             }
-            var typeEntry = new NuTypeEntry(abstractType, concreteTyp, objectLifetime);
+            var typeEntry = new NuTypeEntry(abstractType, concreteType, objectLifetime);
             Register(typeEntry);
         }
         // le Method
@@ -220,7 +220,7 @@ namespace Dalrelix.NuIoc
             Register(typeEntry);
         }
         // le Method
-        public void Register(Type abstractType, Type concreteTyp, string key, ObjectLifetime objectLifetime)
+        public void Register(Type abstractType, Type concreteType, string key, ObjectLifetime objectLifetime)
         {
             if (string.IsNullOrEmpty(key))
             {
@@ -230,7 +230,7 @@ namespace Dalrelix.NuIoc
             {
                 throw new InvalidOperationException("The type has already been registered.");
             }
-            var typeEntry = new NuTypeEntry(abstractType, concreteTyp, key, objectLifetime);
+            var typeEntry = new NuTypeEntry(abstractType, concreteType, key, objectLifetime);
             Register(typeEntry);
         }
         // le Method
