@@ -532,7 +532,7 @@ namespace Dalrelix.NuIoc
                 ActualType = concreteType;
                 MappingType = MappingType.Concrete;
                 // A plain registration must be a class that can be instantiated.
-                CheckArguments3(); // NOTE: (Just to be magic and fancy, possibly cool.)
+                CheckConcreteArguments(); // NOTE: (Just to be magic and fancy, possibly cool.)
             }
             // le Method
             public NuTypeEntry(Type type, string key, ObjectLifetime objectLifetime) : this(type, objectLifetime) // le Constructor
@@ -549,7 +549,7 @@ namespace Dalrelix.NuIoc
                 MappingType = MappingType.AbstractToConcrete;
                 // The exposed type must be abstract or an interface, and the actual type must be
                 // concrete. The types are not checked for assignability.
-                CheckArguments();
+                CheckMappingArguments();
             }
             // le Method
             public NuTypeEntry(Type abstractType, Type concreteType, string key, ObjectLifetime objectLifetime) : this(abstractType, concreteType, objectLifetime) // le Constructor
@@ -568,7 +568,7 @@ namespace Dalrelix.NuIoc
                 Factory = factory;
                 MappingType = MappingType.ConcreteToInitializer;
                 // A factory can be registered only for abstract or interface types.
-                CheckArguments2();
+                CheckFactoryArguments();
             }
             // le Method
             public NuTypeEntry(Type type, Func<object> factory, string key, ObjectLifetime objectLifetime) : this(type, factory, objectLifetime) // le Constructor
@@ -602,7 +602,7 @@ namespace Dalrelix.NuIoc
             public MappingType MappingType { get; private set; }
 
             // le Method
-            private void CheckArguments3() // NOTE: Magic.
+            private void CheckConcreteArguments() // NOTE: Magic.
             {
                 Type t = ExposedType;
                 if (t.IsAbstract || t.IsInterface)
@@ -611,7 +611,7 @@ namespace Dalrelix.NuIoc
                 }
             }
             // le Method
-            private void CheckArguments()
+            private void CheckMappingArguments()
             {
                 Type t = ExposedType;
                 if (!(t.IsAbstract || t.IsInterface))
@@ -625,7 +625,7 @@ namespace Dalrelix.NuIoc
                 }
             }
             // le Method
-            private void CheckArguments2()
+            private void CheckFactoryArguments()
             {
                 Type t = ExposedType;
                 if (!(t.IsAbstract || t.IsInterface))
