@@ -205,7 +205,7 @@ namespace Dalrelix.NuIoc
         public void Register(Type type, string key, ObjectLifetime objectLifetime)
         {
             // The key is required here, because an empty key would match every entry of the type
-            // in Predicate.
+            // in Matches.
             if (string.IsNullOrEmpty(key))
             {
                 throw new ArgumentException("Expected key.", "key");
@@ -257,7 +257,7 @@ namespace Dalrelix.NuIoc
             }
             // Where is lazy over Entries. RemoveEntries takes a copy before removing, which keeps
             // the enumeration from running over a list that is being changed.
-            var entries = Entries.Where(entry => Predicate(entry, type));
+            var entries = Entries.Where(entry => Matches(entry, type));
             RemoveEntries(entries, this);
         }
         // le Method
@@ -278,7 +278,7 @@ namespace Dalrelix.NuIoc
             }
             // Only entries whose key equals the given key are removed. Unkeyed entries of the type
             // remain.
-            var entries = Entries.Where(entry => Predicate(entry, type, key));
+            var entries = Entries.Where(entry => Matches(entry, type, key));
             RemoveEntries(entries, this);
         }
         // le Method
@@ -309,7 +309,7 @@ namespace Dalrelix.NuIoc
         public bool Contains(Type type, string key = null)
         {
             // A null or empty key makes this a check for the type under any key.
-            return Entries.Any(entry => Predicate(entry, type, key));
+            return Entries.Any(entry => Matches(entry, type, key));
         }
         // le Method
         public bool Contains<T>(string key = null)
@@ -369,23 +369,23 @@ namespace Dalrelix.NuIoc
         }
 
         // le Method
-        private bool Predicate(NuTypeEntry typeEntry, Type type, string key = null)
+        private bool Matches(NuTypeEntry typeEntry, Type type, string key = null)
         {
             // Entries match on the exposed type only. For a mapping, resolving the concrete type
             // does not find the abstract entry.
-            var p = (typeEntry.ExposedType == type);
-            if (p && !string.IsNullOrEmpty(key))
+            var matches = (typeEntry.ExposedType == type);
+            if (matches && !string.IsNullOrEmpty(key))
             {
-                p = (typeEntry.Key == key);
+                matches = (typeEntry.Key == key);
             }
-            return p;
+            return matches;
         }
         // le Method
         private NuTypeEntry FindEntry(Type type, string key = null)
         {
             var entries = Entries.AsEnumerable();
             // The first match wins, so with a null key the entry registered earliest is used.
-            var typeEntry = entries.FirstOrDefault(entry => Predicate(entry, type, key));
+            var typeEntry = entries.FirstOrDefault(entry => Matches(entry, type, key));
             if (typeEntry == null)
             {
                 // Interfaces and abstract types are never auto registered, and resolving them
@@ -435,8 +435,8 @@ namespace Dalrelix.NuIoc
             Entries.First(entry => entry.ExposedType == exposedType);
             // Every entry of the type counts, keyed or not. Instances from every scope share each
             // entry's list, so filtering by scope keeps sibling scopes' instances out.
-            var ys = Entries.Where(entry => entry.ExposedType == exposedType).SelectMany(entry => entry.Instances).Where(instance => instance.Scope == this);
-            foreach (var instance in ys)
+            var instances = Entries.Where(entry => entry.ExposedType == exposedType).SelectMany(entry => entry.Instances).Where(instance => instance.Scope == this);
+            foreach (var instance in instances)
             {
                 yield return instance;
             }
@@ -444,8 +444,8 @@ namespace Dalrelix.NuIoc
             if (ParentScope != null)
             {
                 // NOTE: Get all instances in all parent scopes.
-                var parentScope = ParentScope.GetInstancesInScope(exposedType);
-                foreach (var instance in parentScope)
+                var parentInstances = ParentScope.GetInstancesInScope(exposedType);
+                foreach (var instance in parentInstances)
                 {
                     yield return instance;
                 }
@@ -455,16 +455,16 @@ namespace Dalrelix.NuIoc
         private IEnumerable<NuTypeEntry.NuInstanceEntry> GetInstancesInScope()
         {
             // Instances from all entries are gathered, but only those created by this scope.
-            var xs = Entries.SelectMany(x => x.Instances).Where(x => x.Scope == this);
-            foreach (var instance in xs)
+            var instances = Entries.SelectMany(x => x.Instances).Where(x => x.Scope == this);
+            foreach (var instance in instances)
             {
                 yield return instance;                
             }
             if (ParentScope != null)
             {
                 // NOTE: Get all instances in all parent scopes.
-                var parentScope = ParentScope.GetInstancesInScope();
-                foreach (var instance in parentScope)
+                var parentInstances = ParentScope.GetInstancesInScope();
+                foreach (var instance in parentInstances)
                 {
                     yield return instance;
                 }
@@ -778,29 +778,29 @@ namespace Dalrelix.NuIoc
                         }
                         // The injection attribute must expose string properties named TypeKey and
                         // InstanceKey. Either one missing or of another type throws.
-                        var propertyInfo1 = injectionParameterAttribute.GetType().GetProperty("TypeKey"); // NOTE: Expected to be of type "string".
-                        if (propertyInfo1 != null)
+                        var typeKeyProperty = injectionParameterAttribute.GetType().GetProperty("TypeKey"); // NOTE: Expected to be of type "string".
+                        if (typeKeyProperty != null)
                         {
-                            if (propertyInfo1.PropertyType != typeof(string))
+                            if (typeKeyProperty.PropertyType != typeof(string))
                             {
                                 throw new InvalidCastException(string.Format("Property \"TypeKey\" should be of type \"{0}\".", typeof(string).FullName));
                             }
                             // A null TypeKey resolves the parameter type under any key, as in
                             // Resolve.
-                            typeKeyValue = propertyInfo1.GetValue(injectionParameterAttribute, null) as string;
+                            typeKeyValue = typeKeyProperty.GetValue(injectionParameterAttribute, null) as string;
                         }
                         else
                         {
                             throw new MissingMemberException(string.Format("Property \"TypeKey\" was not found in class \"{0}\".", container.Configuration.InjectionParameterAttributeName));
                         }
-                        var propertyInfo2 = injectionParameterAttribute.GetType().GetProperty("InstanceKey");
-                        if (propertyInfo2 != null)
+                        var instanceKeyProperty = injectionParameterAttribute.GetType().GetProperty("InstanceKey");
+                        if (instanceKeyProperty != null)
                         {
-                            if (propertyInfo2.PropertyType != typeof(string))
+                            if (instanceKeyProperty.PropertyType != typeof(string))
                             {
                                 throw new InvalidCastException(string.Format("Property \"InstanceKey\" should be of type \"{0}\".", typeof(string).FullName));
                             }
-                            instanceKeyValue = propertyInfo2.GetValue(injectionParameterAttribute, null) as string;
+                            instanceKeyValue = instanceKeyProperty.GetValue(injectionParameterAttribute, null) as string;
                         }
                         else
                         {
