@@ -383,9 +383,8 @@ namespace Dalrelix.NuIoc
         // le Method
         private NuTypeEntry FindEntry(Type type, string key = null)
         {
-            var entries = Entries.AsEnumerable();
             // The first match wins, so with a null key the entry registered earliest is used.
-            var typeEntry = entries.FirstOrDefault(entry => Matches(entry, type, key));
+            var typeEntry = Entries.FirstOrDefault(entry => Matches(entry, type, key));
             if (typeEntry == null)
             {
                 // Interfaces and abstract types are never auto registered, and resolving them
@@ -414,10 +413,9 @@ namespace Dalrelix.NuIoc
         // le Method
         private bool IsConcreteType(Type type)
         {
-            Type t = type;
             // Structs, and classes without usable public constructors, count as concrete here as
             // well.
-            return !t.IsAbstract && !t.IsInterface;
+            return !type.IsAbstract && !type.IsInterface;
         }
 
         // le Method
@@ -604,8 +602,7 @@ namespace Dalrelix.NuIoc
             // le Method
             private void CheckConcreteArguments() // NOTE: Magic.
             {
-                Type t = ExposedType;
-                if (t.IsAbstract || t.IsInterface)
+                if (ExposedType.IsAbstract || ExposedType.IsInterface)
                 {
                     throw new ArgumentException("Expected concrete class.");
                 }
@@ -613,13 +610,11 @@ namespace Dalrelix.NuIoc
             // le Method
             private void CheckMappingArguments()
             {
-                Type t = ExposedType;
-                if (!(t.IsAbstract || t.IsInterface))
+                if (!(ExposedType.IsAbstract || ExposedType.IsInterface))
                 {
                     throw new ArgumentException("Expected abstract class or interface type.");
                 }
-                t = ActualType;
-                if (t.IsAbstract || t.IsInterface)
+                if (ActualType.IsAbstract || ActualType.IsInterface)
                 {
                     throw new ArgumentException("Expected concrete class.");
                 }
@@ -627,8 +622,7 @@ namespace Dalrelix.NuIoc
             // le Method
             private void CheckFactoryArguments()
             {
-                Type t = ExposedType;
-                if (!(t.IsAbstract || t.IsInterface))
+                if (!(ExposedType.IsAbstract || ExposedType.IsInterface))
                 {
                     throw new ArgumentException("Expected abstract class or interface type.");
                 }
@@ -754,8 +748,6 @@ namespace Dalrelix.NuIoc
                 var arguments = new List<object>();
                 foreach (var parameter in constructor.GetParameters())
                 {
-                    object instance = null;
-
                     string instanceKeyValue = null;
                     string typeKeyValue = null;
 
@@ -765,10 +757,10 @@ namespace Dalrelix.NuIoc
                     var customAttributes = parameter.GetCustomAttributes(false);
                     var injectionParameterAttribute =
                         customAttributes
-                            .FirstOrDefault(x => x.GetType().Name == container.Configuration.InjectionParameterAttributeName) as Attribute;
+                            .FirstOrDefault(x => x.GetType().Name == container.Configuration.InjectionParameterAttributeName);
                     var ignoreParameterAttribute =
                         customAttributes
-                            .FirstOrDefault(x => x.GetType().Name == container.Configuration.IgnoreParameterAttributeName) as Attribute;
+                            .FirstOrDefault(x => x.GetType().Name == container.Configuration.IgnoreParameterAttributeName);
                     if (injectionParameterAttribute != null)
                     {
                         if (ignoreParameterAttribute != null)
@@ -818,8 +810,7 @@ namespace Dalrelix.NuIoc
                     {
                         // Unregistered parameter types follow the usual Resolve rules: auto
                         // registration, or null or an exception according to ThrowIfResolveFails.
-                        instance = container.Resolve(parameter.ParameterType, typeKeyValue, instanceKeyValue);
-                        arguments.Add(instance);
+                        arguments.Add(container.Resolve(parameter.ParameterType, typeKeyValue, instanceKeyValue));
                     }
                 }
                 return arguments;
