@@ -430,10 +430,11 @@ namespace Dalrelix.NuIoc
             // First throws InvalidOperationException when the type has no entry at all.
             // GetAllInstances therefore throws for an unregistered type instead of returning an
             // empty sequence.
-            Entries.First(entry => entry.ExposedType == exposedType);
+            var entries = Entries.Where(entry => entry.ExposedType == exposedType);
+            entries.First();
             // Every entry of the type counts, keyed or not. Instances from every scope share each
             // entry's list, so filtering by scope keeps sibling scopes' instances out.
-            var instances = Entries.Where(entry => entry.ExposedType == exposedType).SelectMany(entry => entry.Instances).Where(instance => instance.Scope == this);
+            var instances = entries.SelectMany(entry => entry.Instances).Where(instance => instance.Scope == this);
             foreach (var instance in instances)
             {
                 yield return instance;
